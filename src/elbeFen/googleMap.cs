@@ -45,8 +45,8 @@ namespace elbeFen
                 // Any PingException is treated as no internet.
                 try
                 {
-                    // Google's DNS server used here as it's very reliable
-                    pr = p.Send("8.8.8.8", 10000, buff, po);
+                    // Google's DNS server used here as it's very reliable, unless PING_HOST names another host
+                    pr = p.Send(Environment.GetEnvironmentVariable("PING_HOST") ?? "8.8.8.8", 10000, buff, po);
                 }
                 catch (System.Net.NetworkInformation.PingException)
                 {
@@ -303,19 +303,19 @@ namespace elbeFen
         }
 
         /// <summary>
-        /// Goes from OSGB36 easting/northing through Cartesian coordinates on Airy 1830. Only the
-        /// first character of the map reference is returned, and an empty reference throws.
+        /// Goes from OSGB36 easting/northing through Cartesian coordinates on Airy 1830 and returns
+        /// the whole map reference.
         /// </summary>
         public bool eastNorthToOsGrid(double easting, double northing, out string gridRef)
         {
             GeoUK.Coordinates.Cartesian cOsGrid = GeoUK.Convert.ToCartesian(new GeoUK.Ellipsoids.Airy1830(), new GeoUK.Projections.BritishNationalGrid(), new GeoUK.Coordinates.EastingNorthing(easting, northing));
             GeoUK.Coordinates.Cartesian cOSTN = GeoUK.Transform.Osgb36ToEtrs89(cOsGrid);
-            GeoUK.Coordinates.EastingNorthing eaOsGridConvert = GeoUK.Convert.ToEastingNorthing(new GeoUK.Ellipsoids.Airy1830(), new GeoUK.Projections.BritishNationalGrid(), cOSTN);
+            GeoUK.Coordinates.EastingNorthing eaOsGridConvert = GeoUK.Convert.ToEastingNorthing(new GeoUK.Ellipsoids.Airy1830(), new GeoUK.Projections.BritishNationalGrid(), cOsGrid);
             GeoUK.Coordinates.Osgb36 osOsGrid1 = new GeoUK.Coordinates.Osgb36(eaOsGridConvert);
 
             string mapRef = osOsGrid1.MapReference;
 
-            gridRef = mapRef[0].ToString();
+            gridRef = mapRef;
             return true;
         }
 
@@ -630,12 +630,11 @@ namespace elbeFen
             // parameters.
             double[] cnlon = (double[])nlon.Clone();
             double[] cnlat = (double[])nlat.Clone();
-            // Both lists are empty, so every point gets the default marker bitmap and an empty
-            // label.
-            string[] cnMarkerList = new List<string>().ToArray();
-            string[] cnTextList = new List<string>().ToArray();
+            // The images and labels queued by addMarker, in the order of the points.
+            string[] cnMarkerList = markerFileList.ToArray();
+            string[] cnTextList = markerTextList.ToArray();
 
-            return PictureDispConverter.ToIPictureDisp(getMapBitmapWithMarkers(nwidth, nheight, mapType, cnlon, cnlat, ref cnTextList, ref cnMarkerList));
+            return PictureDispConverter.ToIPictureDisp(getMapBitmapWithMarkers(nwidth, nheight, mapType, cnlon, cnlat, ref cnMarkerList, ref cnTextList));
         }
 
         public Object getMapWithMarkersExt(int nwidth, int nheight, Int16 mapType, ref string[] nMarkerList, ref double[] nlon, ref double[] nlat)
@@ -644,7 +643,7 @@ namespace elbeFen
             double[] cnlon = (double[])nlon.Clone();
             double[] cnlat = (double[])nlat.Clone();
             string[] cnMarkerList = (string[])nMarkerList.Clone();
-            string[] cnTextList = new List<string>().ToArray();
+            string[] cnTextList = markerTextList.ToArray();
 
             return PictureDispConverter.ToIPictureDisp(getMapBitmapWithMarkers(nwidth, nheight, mapType, cnlon, cnlat, ref cnMarkerList, ref cnTextList));
 
