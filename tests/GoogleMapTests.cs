@@ -22,6 +22,7 @@ public class GoogleMapTests
 
     static Bitmap Picture(object picture)
     {
+        Assert.Contains(picture.GetType().GetInterfaces(), i => i.FullName == "stdole.IPictureDisp");
         return (Bitmap)((System.Windows.Forms.OlePicture)picture).Image;
     }
 
