@@ -9,8 +9,8 @@ using Xunit;
 
 public class GoogleMapTests
 {
-    // A 400×400 map of this area is drawn at zoom 15 and scaled to the size asked for.
-    const double CentreLat = 53.2603, CentreLon = -3.9718, MinLat = 53.2560, MaxLat = 53.2646, MinLng = -3.9815, MaxLng = -3.9622;
+    // A map of this area is drawn at zoom 15 for a 400×400 window and cropped to it around the centre.
+    const double CentreLat = 53.2603, CentreLon = -3.9718;
     static readonly Color Roadmap = Color.FromArgb(232, 228, 216), Terrain = Color.FromArgb(200, 180, 140), MarkerRed = Color.FromArgb(220, 30, 30);
 
     readonly _googleMap map = new googleMap();
@@ -30,8 +30,7 @@ public class GoogleMapTests
     static Point Spot(double lat, double lon)
     {
         Point p = GoogleMapsNet.LatLongToPixel(lat, lon, 15), c = GoogleMapsNet.LatLongToPixel(CentreLat, CentreLon, 15);
-        Point min = GoogleMapsNet.LatLongToPixel(MinLat, MinLng, 15), max = GoogleMapsNet.LatLongToPixel(MaxLat, MaxLng, 15);
-        return new Point(200 + (p.X - c.X) * 400 / (max.X - min.X), 200 + (p.Y - c.Y) * 400 / (min.Y - max.Y));
+        return new Point(200 + p.X - c.X, 200 + p.Y - c.Y);
     }
 
     static bool Near(Color a, Color b)
@@ -79,6 +78,8 @@ public class GoogleMapTests
     {
         Assert.Equal(0.9996012717, map.latLongToLSF(53, -2, -2, 6377563.396, 6356256.909, 0.9996012717));
         Assert.True(map.latLongToLSF(53, -4, -2, 6377563.396, 6356256.909, 0.9996012717) > 0.9996012717);
+        // The exact transverse Mercator gives 1.0003765208 at Caister water tower.
+        Assert.InRange(map.latLongToLSF(52.657979, 1.716052, -2, 6377563.396, 6356256.909, 0.9996012717), 1.0003765178, 1.0003765238);
     }
 
     [Fact]
@@ -96,6 +97,12 @@ public class GoogleMapTests
         Color c = picture.GetPixel(150, 150);
         Assert.True(Near(Color.FromArgb(c.R, c.G, c.B), Roadmap));
         Assert.InRange(c.A, 126, 130);
+
+        // Cropped, not scaled: a tile's left border lies where the world pixel is a multiple of 256.
+        Bitmap whole = Picture(map.getMap(400, 400, 0, 255));
+        int border = 255 - (GoogleMapsNet.LatLongToPixel(CentreLat, CentreLon, 15).X - 201) % 256;
+        Assert.False(Near(whole.GetPixel(border, 200), Roadmap));
+        Assert.True(Near(whole.GetPixel(border + 4, 200), Roadmap));
     }
 
     [Fact]
@@ -174,6 +181,7 @@ public class GoogleMapTests
             new GoogleMapsRoute(new ArrayList { new PointF(53.2580f, -3.9760f), new PointF(53.2620f, -3.9680f) }, 15).DrawRoute(g, viewport);
             Color mid = picture.GetPixel((a.X + b.X) / 2 - viewport.Left, (a.Y + b.Y) / 2 - viewport.Top);
             Assert.True(mid.B > 200 && mid.R < 50 && mid.A > 100);
+            new GoogleMapsRoute(new ArrayList { new PointF(53.2580f, -3.9760f) }, 15).DrawRoute(g, viewport);
         }
     }
 

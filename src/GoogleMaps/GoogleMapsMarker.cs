@@ -36,8 +36,8 @@ namespace GoogleMaps
         }
 
         /// <summary>
-        /// Draws only when a marker bitmap is set and its box intersects the viewport. The box
-        /// starts at the pixel position, but the image is drawn centred on that point.
+        /// Draws only when a marker bitmap is set and its box, centred on the pixel position,
+        /// intersects the viewport.
         /// </summary>
         public void DrawMarker(Graphics g, Rectangle viewport)
         {
@@ -46,7 +46,7 @@ namespace GoogleMaps
             {
 
                 //compute the rectangle the marker has been painted onto
-                Rectangle bound = new Rectangle(m_position.X, m_position.Y,
+                Rectangle bound = new Rectangle(m_position.X - m_marker.Width / 2, m_position.Y - m_marker.Height / 2,
                     m_marker.Width, m_marker.Height);
 
                 //cross check agains the current viewport. if the marker does not
@@ -56,12 +56,13 @@ namespace GoogleMaps
                     // Converts world pixels to viewport pixels. For example, a marker at
                     // (1000,600) in a viewport whose left/top is (900,500) lands at (100,100).
                     Point currentPosition = new Point(
-                        bound.Left - viewport.Left, bound.Top - viewport.Top );
+                        m_position.X - viewport.Left, m_position.Y - viewport.Top );
                     g.DrawImageUnscaled(m_marker,
                         currentPosition.X - m_marker.Width / 2, currentPosition.Y - m_marker.Height/2);
                     // The label is left-aligned with the image's left edge and sits 5 pixels below
                     // its bottom edge.
-                    g.DrawString(m_text, new Font(FontFamily.GenericSansSerif, 15, FontStyle.Regular), Brushes.Black, (float)(currentPosition.X - m_marker.Width / 2), (float)(currentPosition.Y + 5 + m_marker.Height/2));
+                    using (Font font = new Font(FontFamily.GenericSansSerif, 15, FontStyle.Regular))
+                        g.DrawString(m_text, font, Brushes.Black, (float)(currentPosition.X - m_marker.Width / 2), (float)(currentPosition.Y + 5 + m_marker.Height/2));
 
                 }
                 else
@@ -71,6 +72,7 @@ namespace GoogleMaps
             else
             {
             }
+            highlight.Dispose();
 
         }
         /// <summary>

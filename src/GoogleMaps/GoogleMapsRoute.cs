@@ -29,7 +29,8 @@ namespace GoogleMaps
 
         public void DrawRoute(Graphics g, Rectangle viewport)
         {
-            if (m_polyline != null)
+            // DrawLines needs at least two points, so a shorter route draws nothing.
+            if (m_polyline != null && m_polyline.Count > 1)
             {
                 Point[] p = new Point[m_polyline.Count];
                 int jj = 0;
@@ -50,8 +51,9 @@ namespace GoogleMaps
                 SmoothingMode sm = g.SmoothingMode;
                 g.SmoothingMode = SmoothingMode.HighQuality;
                 // The blue has alpha 128, so the map shows through at about half strength.
-                // DrawLines needs at least two points.
-                g.DrawLines(new Pen(new SolidBrush(Color.FromArgb(128, Color.Blue)), 5.0f), p);
+                using (SolidBrush brush = new SolidBrush(Color.FromArgb(128, Color.Blue)))
+                using (Pen pen = new Pen(brush, 5.0f))
+                    g.DrawLines(pen, p);
                 g.SmoothingMode = sm;
             }
 

@@ -52,6 +52,10 @@ namespace elbeFen
                 {
                     return false;
                 }
+                finally
+                {
+                    p.Dispose();
+                }
 
                 // Any status other than TTL expiry or success ends the probe with false, including
                 // a timeout at a single hop.
@@ -407,14 +411,14 @@ namespace elbeFen
             double A = a * f0;
             double B = b * f0;
             double E = (Math.Pow(A, 2) - Math.Pow(B, 2)) / (Math.Pow(A, 2));
-            double nu = A / Math.Sqrt(1 - (E) * (Math.Sin(phi)));
-            double Rho = (nu * (1 - E)) / (1 - (E) * (Math.Sin(phi)));
+            double nu = A / Math.Sqrt(1 - (E) * Math.Pow(Math.Sin(phi), 2));
+            double Rho = (nu * (1 - E)) / (1 - (E) * Math.Pow(Math.Sin(phi), 2));
             double Psi = (nu / Rho) - 1;
             double F = lam - lam0;
 
             double term2 = (Math.Pow(Math.Cos(phi), 2) / 2) * (1 + Psi);
 
-            double term3 = (Math.Pow(Math.Cos(phi), 4) / 24) * (5 - (4 * (Math.Pow(Math.Tan(phi), 2))) + (14 * Psi) - (28 * Math.Pow(Math.Tan(phi * Psi), 2)));
+            double term3 = (Math.Pow(Math.Cos(phi), 4) / 24) * (5 - (4 * (Math.Pow(Math.Tan(phi), 2))) + (14 * Psi) - (28 * Math.Pow(Math.Tan(phi), 2) * Psi));
 
             return (f0 * (1 + Math.Pow(F, 2) * term2 + Math.Pow(F, 4) * term3));
         }
@@ -475,7 +479,7 @@ namespace elbeFen
             System.Drawing.Bitmap b = getMapBitmap(nwidth, nheight, mapType);
             // ChangeOpacity disposes b, so b must not be used after this line.
             System.Drawing.Bitmap b2 = ChangeOpacity(b, opacityF);
-            RotateImg(b2, 11, Color.White);
+            RotateImg(b2, 11, Color.White).Dispose();
             return PictureDispConverter.ToIPictureDisp(b2);
         }
 
@@ -494,6 +498,8 @@ namespace elbeFen
             Bitmap newImage = new Bitmap(zSourceImage.Width, zSourceImage.Height);
             Graphics g = Graphics.FromImage(newImage);
             g.DrawImage(zSourceImage, new Rectangle(0, 0, newImage.Width, newImage.Height), 0, 0, newImage.Width, newImage.Height, GraphicsUnit.Pixel, attributes);
+            g.Dispose();
+            attributes.Dispose();
             // The source image is disposed here, so callers must not reuse what they passed in.
             zSourceImage.Dispose();
             return newImage;
@@ -538,15 +544,16 @@ namespace elbeFen
             // Abs is needed because pixel Y grows southward, so maxLat gives the smaller Y.
             int imageWidth = Math.Abs(yx - xx);
             int imageHeight = Math.Abs(yy - xy);
+            if (b != null) b.Dispose();
             b = new System.Drawing.Bitmap(imageWidth, imageHeight);
             Graphics g = Graphics.FromImage(b);
             googleMapObject.ShowMap(getMapType(mapType), lon, lat, actualZoom, imageWidth, imageHeight, ref g);
             g.Dispose();
 
-            // Centres a width×height window inside the rendered image. Because of Abs, the offset
-            // is the same whether the image is larger or smaller.
-            int xcrop = Math.Abs(imageWidth - width) / 2;
-            int ycrop = Math.Abs(imageHeight - height) / 2;
+            // Centres a width×height window on the rendered image; the offset is negative where the
+            // image is smaller than the window.
+            int xcrop = (imageWidth - width) / 2;
+            int ycrop = (imageHeight - height) / 2;
             System.Drawing.Rectangle section = new System.Drawing.Rectangle(xcrop, ycrop, width, height);
 
            System.Drawing.Bitmap cropped = CropImage(b, section);
@@ -556,7 +563,7 @@ namespace elbeFen
             sSize.Width = width;
 
             // The returned bitmap is always width × height.
-            System.Drawing.Bitmap img2 = ResizeImage(b, sSize);
+            System.Drawing.Bitmap img2 = ResizeImage(cropped, sSize);
 
 
             System.GC.Collect();
@@ -581,7 +588,7 @@ namespace elbeFen
 
         public Object getMapLowRes(int nwidth, int nheight, Int16 mapType, Int16 opacity = 128)
         {
-            return PictureDispConverter.ToIPictureDisp(getMapBitmapLowRes(nwidth, nheight, mapType));
+            return PictureDispConverter.ToIPictureDisp(ChangeOpacity(getMapBitmapLowRes(nwidth, nheight, mapType), opacity / 255f));
         }
 
 
@@ -665,6 +672,7 @@ namespace elbeFen
 
             int imageWidth = Math.Abs(yx - xx);
             int imageHeight = Math.Abs(yy - xy);
+            if (b != null) b.Dispose();
             b = new System.Drawing.Bitmap(imageWidth, imageHeight);
             Graphics g = Graphics.FromImage(b);
 
@@ -697,13 +705,16 @@ namespace elbeFen
                                 if (nMarkerList[x].ToUpper().Contains("JPG") || nMarkerList[x].ToUpper().Contains("PNG") || nMarkerList[x].ToUpper().Contains("GIF") || nMarkerList[x].ToUpper().Contains("BMP"))
                                 {
                                     // Deals with external image files
-                                    Bitmap img = new Bitmap(Image.FromFile(nMarkerList[x]));
+                                    Image file = Image.FromFile(nMarkerList[x]);
+                                    Bitmap img = new Bitmap(file);
+                                    file.Dispose();
                                     // Scales the image to twice the default marker's width while
                                     // keeping its aspect ratio. For example, 100×50 against a
                                     // marker 20 wide gives ratio 5 and a 40×20 result.
                                     float ratio = ((float)img.Size.Width) / ((float)googleMapObject.markerBitmap.Size.Width);
                                     Bitmap abitmap = img;
                                     Bitmap temp = resizeImage(abitmap, (int)((float)img.Size.Height / ratio) *2, (int)((float)img.Size.Width / ratio)*2);
+                                    img.Dispose();
 
 
 
@@ -752,8 +763,8 @@ namespace elbeFen
             googleMapObject.ShowMap(getMapType(mapType), lon, lat, actualZoom, imageWidth, imageHeight, ref g);
             g.Dispose();
 
-            int xcrop = Math.Abs(imageWidth - width) / 2;
-            int ycrop = Math.Abs(imageHeight - height) / 2;
+            int xcrop = (imageWidth - width) / 2;
+            int ycrop = (imageHeight - height) / 2;
             System.Drawing.Rectangle section = new System.Drawing.Rectangle(xcrop, ycrop, width, height);
 
             System.Drawing.Bitmap cropped = CropImage(b, section);
@@ -762,7 +773,7 @@ namespace elbeFen
             sSize.Height = height;
             sSize.Width = width;
 
-            System.Drawing.Bitmap img2 = ResizeImage(b, sSize);
+            System.Drawing.Bitmap img2 = ResizeImage(cropped, sSize);
             return img2;
         }
 
@@ -830,6 +841,7 @@ namespace elbeFen
             System.Drawing.Graphics g = System.Drawing.Graphics.FromImage((System.Drawing.Image)new_image);
             g.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.High;
             g.DrawImage(image, 0, 0, new_width, new_height);
+            g.Dispose();
             return new_image;
         }
 
