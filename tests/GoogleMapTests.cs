@@ -74,7 +74,7 @@ public class GoogleMapTests
     }
 
     [Fact]
-    public void LocalScaleFactorIsF0OnTheCentralMeridian()
+    public void LocalScaleFactorIsF0OnTheCentralMeridianAndGrowsAwayFromIt()
     {
         Assert.Equal(0.9996012717, map.latLongToLSF(53, -2, -2, 6377563.396, 6356256.909, 0.9996012717));
         Assert.True(map.latLongToLSF(53, -4, -2, 6377563.396, 6356256.909, 0.9996012717) > 0.9996012717);
