@@ -62,15 +62,9 @@ namespace GoogleMaps
                     // The label is left-aligned with the image's left edge and sits 5 pixels below
                     // its bottom edge.
                     using (Font font = new Font(FontFamily.GenericSansSerif, 15, FontStyle.Regular))
-                        g.DrawString(m_text, font, Brushes.Black, (float)(currentPosition.X - m_marker.Width / 2), (float)(currentPosition.Y + 5 + m_marker.Height/2));
+                        g.DrawString(m_text, font, Brushes.Black, currentPosition.X - m_marker.Width / 2, currentPosition.Y + 5 + m_marker.Height/2);
 
                 }
-                else
-                {
-                }
-            }
-            else
-            {
             }
             highlight.Dispose();
 

@@ -262,12 +262,8 @@ namespace elbeFen
         public string LatLongToPostCode(ref double longitude, ref double latitude)
         {
 
-            string az = "";
-            string ay = "";
-
             string s = googleMapObject.LongitudeLatitudeToAddress(longitude, latitude);
             System.GC.Collect();
-            az = s;
             return s;
         }
 
@@ -317,9 +313,7 @@ namespace elbeFen
             GeoUK.Coordinates.EastingNorthing eaOsGridConvert = GeoUK.Convert.ToEastingNorthing(new GeoUK.Ellipsoids.Airy1830(), new GeoUK.Projections.BritishNationalGrid(), cOsGrid);
             GeoUK.Coordinates.Osgb36 osOsGrid1 = new GeoUK.Coordinates.Osgb36(eaOsGridConvert);
 
-            string mapRef = osOsGrid1.MapReference;
-
-            gridRef = mapRef;
+            gridRef = osOsGrid1.MapReference;
             return true;
         }
 
@@ -613,7 +607,7 @@ namespace elbeFen
             try
             {
                 System.Drawing.Bitmap b = new System.Drawing.Bitmap(size.Width, size.Height);
-                using (Graphics g = Graphics.FromImage((System.Drawing.Image)b))
+                using (Graphics g = Graphics.FromImage(b))
                 {
                     g.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.HighQualityBicubic;
                     g.DrawImage(imgToResize, 0, 0, size.Width, size.Height);
@@ -712,8 +706,7 @@ namespace elbeFen
                                     // keeping its aspect ratio. For example, 100×50 against a
                                     // marker 20 wide gives ratio 5 and a 40×20 result.
                                     float ratio = ((float)img.Size.Width) / ((float)googleMapObject.markerBitmap.Size.Width);
-                                    Bitmap abitmap = img;
-                                    Bitmap temp = resizeImage(abitmap, (int)((float)img.Size.Height / ratio) *2, (int)((float)img.Size.Width / ratio)*2);
+                                    Bitmap temp = resizeImage(img, (int)((float)img.Size.Height / ratio) *2, (int)((float)img.Size.Width / ratio)*2);
                                     img.Dispose();
 
 
@@ -793,14 +786,14 @@ namespace elbeFen
             Point pPoint = new Point();
             double pixelGlobeSize;
             double numPixels = Math.Pow(2, zoom + 7);
-            double bitmapOrigo = (double)numPixels * 2.0;
+            double bitmapOrigo = numPixels * 2.0;
             pixelGlobeSize = bitmapOrigo / 360;
             double pixelGlobeRadius = bitmapOrigo / 2 / Math.PI;
             // Clamps the sine to ±0.9999 so the log stays finite. This limits latitude to about
             // ±89.19°.
             double z = Math.Min(Math.Max(Math.Sin(latitude * 0.017453292519943295), -0.9999),0.9999);
             pPoint.X = (int)Math.Round(numPixels + longitude * pixelGlobeSize);
-            pPoint.Y = (int)Math.Round((double)numPixels - 0.5 * Math.Log((1 + z) / (1 - z)) * pixelGlobeRadius);
+            pPoint.Y = (int)Math.Round(numPixels - 0.5 * Math.Log((1 + z) / (1 - z)) * pixelGlobeRadius);
 
             pX = pPoint.X;
             pY = pPoint.Y;
@@ -821,12 +814,12 @@ namespace elbeFen
             Point pPoint = new Point();
             double pixelGlobeSize;
             double numPixels = Math.Pow(2, zoom + 7);
-            double bitmapOrigo = (double)numPixels * 2;
+            double bitmapOrigo = numPixels * 2;
             pixelGlobeSize = bitmapOrigo / 360;
             double pixelGlobeRadius = bitmapOrigo / 2 / Math.PI;
             double z = Math.Min(Math.Max(Math.Sin(latitude * 0.017453292519943295), -0.9999), 0.9999);
             pPoint.X = (int)Math.Round(numPixels + longitude * pixelGlobeSize);
-            pPoint.Y = (int)Math.Round((double)numPixels - 0.5 * Math.Log((1 + z) / (1 - z)) * pixelGlobeRadius);
+            pPoint.Y = (int)Math.Round(numPixels - 0.5 * Math.Log((1 + z) / (1 - z)) * pixelGlobeRadius);
 
             pX = pPoint.X;
             pY = pPoint.Y;
@@ -838,7 +831,7 @@ namespace elbeFen
         {
             // The parameter order is height first, then width.
             System.Drawing.Bitmap new_image = new System.Drawing.Bitmap(new_width, new_height);
-            System.Drawing.Graphics g = System.Drawing.Graphics.FromImage((System.Drawing.Image)new_image);
+            System.Drawing.Graphics g = System.Drawing.Graphics.FromImage(new_image);
             g.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.High;
             g.DrawImage(image, 0, 0, new_width, new_height);
             g.Dispose();
