@@ -26,7 +26,7 @@ namespace elbeFen
         /// Holds the full-size bitmap from the most recent render; each getMapBitmap or
         /// getMapBitmapWithMarkers call replaces it.
         /// </summary>
-        private System.Drawing.Bitmap b = null;
+        private System.Drawing.Bitmap renderedMap = null;
 
         /// <summary>
         /// Check the computer is currently connected to the internet
@@ -528,19 +528,19 @@ namespace elbeFen
 
             double zoom = getZoomDouble(maxLat, minLat, maxLng, minLng, width, height);
 
-            int xx, xy, yx, yy;
+            int swX, swY, neX, neY;
             // The integer zoom decides the image size. At zoom 15 the default longitude span of
             // 0.01937° covers about 451 pixels.
             double actualZoom = getZoom(maxLat, minLat, maxLng, minLng, width, height);
-            LatLongToPixel(minLat, minLng, actualZoom, out xx, out xy);
-            LatLongToPixel(maxLat, maxLng, actualZoom, out yx, out yy);
+            LatLongToPixel(minLat, minLng, actualZoom, out swX, out swY);
+            LatLongToPixel(maxLat, maxLng, actualZoom, out neX, out neY);
 
             // Abs is needed because pixel Y grows southward, so maxLat gives the smaller Y.
-            int imageWidth = Math.Abs(yx - xx);
-            int imageHeight = Math.Abs(yy - xy);
-            if (b != null) b.Dispose();
-            b = new System.Drawing.Bitmap(imageWidth, imageHeight);
-            Graphics g = Graphics.FromImage(b);
+            int imageWidth = Math.Abs(neX - swX);
+            int imageHeight = Math.Abs(neY - swY);
+            if (renderedMap != null) renderedMap.Dispose();
+            renderedMap = new System.Drawing.Bitmap(imageWidth, imageHeight);
+            Graphics g = Graphics.FromImage(renderedMap);
             googleMapObject.ShowMap(getMapType(mapType), lon, lat, actualZoom, imageWidth, imageHeight, ref g);
             g.Dispose();
 
@@ -550,7 +550,7 @@ namespace elbeFen
             int ycrop = (imageHeight - height) / 2;
             System.Drawing.Rectangle section = new System.Drawing.Rectangle(xcrop, ycrop, width, height);
 
-           System.Drawing.Bitmap cropped = CropImage(b, section);
+           System.Drawing.Bitmap cropped = CropImage(renderedMap, section);
 
             System.Drawing.Size sSize = new System.Drawing.Size();
             sSize.Height = height;
@@ -568,16 +568,16 @@ namespace elbeFen
 
         public Bitmap getMapBitmapLowRes(int nwidth, int nheight, Int16 mapType)
         {
-            // For example, nwidth 512 gives size 2 and w 256, so a 512-wide, 256-high map is
+            // For example, nwidth 512 gives size 2 and h 256, so a 512-wide, 256-high map is
             // rendered and then scaled to nwidth×nheight.
             double size = nwidth / 256.0;
-            int h = 512;
-            int w = 2 * (int)Math.Floor(256.0 / (size));
+            int w = 512;
+            int h = 2 * (int)Math.Floor(256.0 / (size));
 
             System.Drawing.Size sSize = new System.Drawing.Size();
             sSize.Height = nheight;
             sSize.Width = nwidth;
-            return ResizeImage(getMapBitmap(h, w, mapType), sSize);
+            return ResizeImage(getMapBitmap(w, h, mapType), sSize);
         }
 
         public Object getMapLowRes(int nwidth, int nheight, Int16 mapType, Int16 opacity = 128)
@@ -659,16 +659,16 @@ namespace elbeFen
 
             double zoom = getZoomDouble(maxLat, minLat, maxLng, minLng, width, height);
 
-            int xx, xy, yx, yy;
+            int swX, swY, neX, neY;
             double actualZoom = getZoom(maxLat, minLat, maxLng, minLng, width, height);
-            LatLongToPixel(minLat, minLng, actualZoom, out xx, out xy);
-            LatLongToPixel(maxLat, maxLng, actualZoom, out yx, out yy);
+            LatLongToPixel(minLat, minLng, actualZoom, out swX, out swY);
+            LatLongToPixel(maxLat, maxLng, actualZoom, out neX, out neY);
 
-            int imageWidth = Math.Abs(yx - xx);
-            int imageHeight = Math.Abs(yy - xy);
-            if (b != null) b.Dispose();
-            b = new System.Drawing.Bitmap(imageWidth, imageHeight);
-            Graphics g = Graphics.FromImage(b);
+            int imageWidth = Math.Abs(neX - swX);
+            int imageHeight = Math.Abs(neY - swY);
+            if (renderedMap != null) renderedMap.Dispose();
+            renderedMap = new System.Drawing.Bitmap(imageWidth, imageHeight);
+            Graphics g = Graphics.FromImage(renderedMap);
 
             // markerText keeps its last value, so points beyond the end of the text list reuse the
             // last label.
@@ -760,7 +760,7 @@ namespace elbeFen
             int ycrop = (imageHeight - height) / 2;
             System.Drawing.Rectangle section = new System.Drawing.Rectangle(xcrop, ycrop, width, height);
 
-            System.Drawing.Bitmap cropped = CropImage(b, section);
+            System.Drawing.Bitmap cropped = CropImage(renderedMap, section);
 
             System.Drawing.Size sSize = new System.Drawing.Size();
             sSize.Height = height;
